@@ -8,7 +8,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
-using EDOCPORT32Lib;
 namespace eDocPluginXML
 {
     /// <summary>
