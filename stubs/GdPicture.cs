@@ -36,6 +36,7 @@ namespace GdPicture
     {
         private PdfDocument document;
         private Page page;
+        private List<string> imageNames;
 
         /// <summary>
         /// GenericError when the file can't be read as a PDF.
@@ -64,6 +65,7 @@ namespace GdPicture
         public GdPictureStatus SelectPage(int index)
         {
             page = document.GetPage(index + 1);
+            imageNames = GetPageImageResNames();
             return GdPictureStatus.OK;
         }
 
@@ -110,7 +112,7 @@ namespace GdPicture
 
         public int GetPageImageCount()
         {
-            return GetPageImageResNames().Count;
+            return imageNames.Count;
         }
 
         /// <summary>
@@ -118,7 +120,7 @@ namespace GdPicture
         /// </summary>
         public string GetPageImageResName(int index)
         {
-            return GetPageImageResNames()[index - 1];
+            return imageNames[index - 1];
         }
 
         public GdPictureStatus CloseDocument()

@@ -64,6 +64,16 @@ namespace eDocPluginXML.Tests
             return pages;
         }
 
+        /// <summary>
+        /// The output paths of a.pdf in a new folder; they are set only for a PDF that exists.
+        /// </summary>
+        private static PairFiles NewPairFiles()
+        {
+            string folder = Run.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "a.pdf"), "");
+            return new PairFiles(folder, "a.pdf");
+        }
+
         [Fact]
         public void JobWritesEveryPageAndWordAndCutsPastTheTwentiethInDemo()
         {
@@ -127,10 +137,8 @@ namespace eDocPluginXML.Tests
         public void FullWritersKeepEveryWordAndLine()
         {
             Run.SaveSettings(UnitInfo.MM, GeneratedCase.XML);
-            string folder = Run.NewFolder();
             string[] words = Numbered("Word", 25);
-            File.WriteAllText(Path.Combine(folder, "a.pdf"), "");
-            PairFiles file = new PairFiles(folder, "a.pdf");
+            PairFiles file = NewPairFiles();
 
             PdfPagesToXML pages = Pages(words);
             pages.WriteToXML(file, false);
@@ -147,9 +155,7 @@ namespace eDocPluginXML.Tests
         public void UnitSettingConvertsFromPoints(UnitInfo unitInfo, string left, string pageWidth)
         {
             Run.SaveSettings(unitInfo, GeneratedCase.XML);
-            string folder = Run.NewFolder();
-            File.WriteAllText(Path.Combine(folder, "a.pdf"), "");
-            PairFiles file = new PairFiles(folder, "a.pdf");
+            PairFiles file = NewPairFiles();
 
             Pages(new[] { "Word" }).WriteToXML(file, false);
 
@@ -183,10 +189,7 @@ namespace eDocPluginXML.Tests
             Assert.Equal("12...", pages.Demo("123.45", 21));
             Assert.Equal("ab", pages.Demo("ab", 21));
 
-            Run.SaveSettings(UnitInfo.MM, GeneratedCase.TXT);
-            string folder = Run.NewFolder();
-            File.WriteAllText(Path.Combine(folder, "a.pdf"), "");
-            PairFiles file = new PairFiles(folder, "a.pdf");
+            PairFiles file = NewPairFiles();
             string[] lines = Numbered("Line ", 20).Concat(new[] { "Total due now", "abc", "ab" }).ToArray();
 
             Pages(lines).WriteToTXT(file, true);
