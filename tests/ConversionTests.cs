@@ -136,7 +136,7 @@ namespace eDocPluginXML.Tests
         [Fact]
         public void FullWritersKeepEveryWordAndLine()
         {
-            Run.SaveSettings(UnitInfo.MM, GeneratedCase.XML);
+            Program.regSettings.unitInfo = UnitInfo.MM;
             string[] words = Numbered("Word", 25);
             PairFiles file = NewPairFiles();
 
@@ -154,7 +154,7 @@ namespace eDocPluginXML.Tests
         [InlineData(UnitInfo.Points, "72.00", "595.00")]
         public void UnitSettingConvertsFromPoints(UnitInfo unitInfo, string left, string pageWidth)
         {
-            Run.SaveSettings(unitInfo, GeneratedCase.XML);
+            Program.regSettings.unitInfo = unitInfo;
             PairFiles file = NewPairFiles();
 
             Pages(new[] { "Word" }).WriteToXML(file, false);
