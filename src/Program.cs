@@ -27,6 +27,12 @@ namespace eDocPluginXML
         /// </summary>
         public static string regPath = @"SOFTWARE\GalviVel\eDocPrintPro\eDocPluginXML";
 
+        /// <summary>
+        /// The settings window's single-instance event. It is held here so that it stays open for
+        /// the life of the process.
+        /// </summary>
+        private static EventWaitHandle waitHandle;
+
         [STAThread]
         static int Main(string[] args)
         {
@@ -122,7 +128,7 @@ namespace eDocPluginXML
                 {
                     try
                     {
-                        EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, "eDocPluginXML");
+                        waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, "eDocPluginXML");
                     }
                     catch
                     {
@@ -337,7 +343,10 @@ namespace eDocPluginXML
             GdPicturePDF pdf = new GdPicturePDF();
             GdPictureStatus status = pdf.LoadFromFile(file.PdfFile, true);
             if (status != GdPictureStatus.OK)
+            {
+                pdf.Dispose();
                 return;
+            }
 
             // With zero pages the loop below does not run, but the writers are still called with
             // an empty page list.
@@ -353,7 +362,7 @@ namespace eDocPluginXML
             for (int i = 0; i < nb_pages; i++)
             {
                 PdfPageInfo pi = new PdfPageInfo();
-                pdf.SelectPage(i);
+                pdf.SelectPage(i + 1);
                 // index is the 1-based page number written to the output.
                 pi.index = i + 1;
                 pi.Width = pdf.GetPageWidth();
@@ -370,8 +379,8 @@ namespace eDocPluginXML
 
                 pi.image_count = cnt_imgs;
 
-                // Image resource names are fetched by 1-based index, from 1 to cnt_imgs inclusive.
-                for (int j = 1; j <= cnt_imgs; j++)
+                // Image resource names are fetched by 0-based index, from 0 to cnt_imgs - 1.
+                for (int j = 0; j < cnt_imgs; j++)
                 {
                     string res_name = pdf.GetPageImageResName(j);
                     pi.image_resources.Add(res_name);
@@ -385,6 +394,7 @@ namespace eDocPluginXML
 
                 pages_xml.pagesText.Add(pi);
             }
+            pdf.Dispose();
 
             // This must run after all pages are collected, since it parses each page's textCoords.
             pages_xml.PrepareTextElements();

@@ -1,5 +1,6 @@
 // Replacement for the members of the GdPicture PDF SDK that Program calls; that commercial SDK
 // can't be had here. The PDF work is handed on to the PdfPig package.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -32,7 +33,7 @@ namespace GdPicture
         }
     }
 
-    public class GdPicturePDF
+    public class GdPicturePDF : IDisposable
     {
         private PdfDocument document;
         private Page page;
@@ -60,11 +61,11 @@ namespace GdPicture
         }
 
         /// <summary>
-        /// The index counts from 0, as ProcessFile's loop passes it.
+        /// The page number counts from 1.
         /// </summary>
         public GdPictureStatus SelectPage(int index)
         {
-            page = document.GetPage(index + 1);
+            page = document.GetPage(index);
             imageNames = GetPageImageResNames();
             return GdPictureStatus.OK;
         }
@@ -116,17 +117,23 @@ namespace GdPicture
         }
 
         /// <summary>
-        /// The index counts from 1.
+        /// The index counts from 0.
         /// </summary>
         public string GetPageImageResName(int index)
         {
-            return imageNames[index - 1];
+            return imageNames[index];
         }
 
         public GdPictureStatus CloseDocument()
         {
             document.Dispose();
             return GdPictureStatus.OK;
+        }
+
+        public void Dispose()
+        {
+            if (document != null)
+                document.Dispose();
         }
 
         /// <summary>

@@ -13,8 +13,13 @@ namespace eDocPluginXML.Tests
         private const string Separator = "#$#$#";
 
         /// <summary>
+        /// A grey PNG of one pixel.
+        /// </summary>
+        private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGNoAAAAggCBd81ytgAAAABJRU5ErkJggg==";
+
+        /// <summary>
         /// An A4 PDF with the given pages, each a list of text lines set 14 points apart from 72
-        /// points below the top, starting 72 points from the left.
+        /// points below the top, starting 72 points from the left, and an image below them.
         /// </summary>
         private static void WritePdf(string path, params string[][] pages)
         {
@@ -25,6 +30,7 @@ namespace eDocPluginXML.Tests
                 PdfPageBuilder page = builder.AddPage(595, 842);
                 for (int i = 0; i < lines.Length; i++)
                     page.AddText(lines[i], 12, new PdfPoint(72, 770 - 14 * i), font);
+                page.AddPng(System.Convert.FromBase64String(Png), new PdfRectangle(72, 72, 144, 144));
             }
             File.WriteAllBytes(path, builder.Build());
         }
