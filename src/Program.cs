@@ -315,7 +315,7 @@ namespace eDocPluginXML
             // returned unchanged.
             if (Program.regSettings.unitInfo == UnitInfo.Inch)
             {
-                return value / (float)(72.0);
+                return value / 72f;
             }
             else if (Program.regSettings.unitInfo == UnitInfo.MM)
             {

@@ -384,7 +384,7 @@ namespace eDocPluginXML
                     cbUnit.SelectedIndex = 0;
                 // If the stored value matches none of the three cases, no radio button is checked
                 // and OK then saves XML.
-                if ((int)Program.regSettings.generatedCase == 0)
+                if (Program.regSettings.generatedCase == GeneratedCase.XML)
                     rbXML.Checked = true;
                 if (Program.regSettings.generatedCase == GeneratedCase.TXT)
                     rbTxt.Checked = true;
