@@ -121,7 +121,7 @@ namespace eDocPluginXML
                 {
                     // A named event acts as a single-instance guard for the settings window. If
                     // another instance already created it, this one exits at once.
-                    EventWaitHandle eventWaitHandle = EventWaitHandle.OpenExisting("eDocPluginXML");
+                    EventWaitHandle.OpenExisting("eDocPluginXML");
                     exist = true;
                 }
                 catch (WaitHandleCannotBeOpenedException)
@@ -183,8 +183,6 @@ namespace eDocPluginXML
 
                 if (ePort == null)
                 {
-                    string szMessage;
-                    szMessage = Properties.Resources.InvalidEDocDriver;
                     return 0;
                 }
 
